@@ -23,7 +23,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200.Example
 
         public static int Main(string[] args)
         {
-            double[] hv_Defaults = { THRESH, DYN_THRESH, SMOOTH, REGION_OPEN, REGION_CLIP, SENSOR_RADIUS, GRAY_THRESH };
+            double[] defaults = { THRESH, DYN_THRESH, SMOOTH, REGION_OPEN, REGION_CLIP, SENSOR_RADIUS, GRAY_THRESH };
             double[] v;
             HObject ho_Image;
             try
@@ -31,7 +31,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200.Example
                 v = args.Skip(1).Select(a => double.Parse(a, CultureInfo.InvariantCulture)).ToArray();
                 if (v.Length < 8 || v.Length > 15)
                     throw new ArgumentException();
-                v = v.Concat(hv_Defaults.Skip(v.Length - 8)).ToArray();
+                v = v.Concat(defaults.Skip(v.Length - 8)).ToArray();
                 HOperatorSet.ReadImage(out ho_Image, args[0]);
             }
             catch (Exception)

@@ -157,7 +157,7 @@ namespace HalconDotNet
             }
             if (Token() != "P5") throw new InvalidDataException(fileName.S + " is no binary PGM (P5) file");
             int w = int.Parse(Token()), h = int.Parse(Token()), bytes = int.Parse(Token()) > 255 ? 2 : 1;
-            pos++;
+            pos++;      //the one white space before the pixels
             var g = new int[h, w];
             for (int r = 0; r < h; r++)
                 for (int c = 0; c < w; c++, pos += bytes)
@@ -211,7 +211,7 @@ namespace HalconDotNet
         public static void GrayHisto(HObject regions, HObject image, out HTuple absoluteHisto, out HTuple relativeHisto)
         {
             var im = image.Objs[0];
-            var gray = All(regions).Where(im.Pixels.Contains).Select(p => im.Gray[p.R, p.C]).ToList();
+            var gray = Grays(regions, im);
             int min = gray.DefaultIfEmpty().Min(), range = Math.Max(gray.DefaultIfEmpty().Max() - min, 1);
             var histo = new long[256];
             foreach (int g in gray)
@@ -222,8 +222,7 @@ namespace HalconDotNet
 
         public static void MinMaxGray(HObject regions, HObject image, HTuple percent, out HTuple min, out HTuple max, out HTuple range)
         {
-            var im = image.Objs[0];
-            var gray = All(regions).Where(im.Pixels.Contains).Select(p => im.Gray[p.R, p.C]).ToList();
+            var gray = Grays(regions, image.Objs[0]);
             min = (double)gray.Min();
             max = (double)gray.Max();
             range = max - min;
@@ -246,6 +245,10 @@ namespace HalconDotNet
         //all pixels of all regions (of an image: its domain)
         private static HashSet<(int R, int C)> All(HObject objects) =>
             new HashSet<(int R, int C)>(objects.Objs.SelectMany(x => x.Pixels));
+
+        //gray values of the regions' pixels in the image's domain
+        private static List<int> Grays(HObject regions, Iconic image) =>
+            All(regions).Where(image.Pixels.Contains).Select(p => image.Gray[p.R, p.C]).ToList();
 
         private static IEnumerable<(int, int)> Circle(double row, double column, double radius) =>
             from r in Span((int)Math.Floor(row - radius), (int)Math.Ceiling(row + radius))
