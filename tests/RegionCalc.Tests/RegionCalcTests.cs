@@ -56,6 +56,11 @@ namespace IxdalinHalcon_XT1200.Utils.Tests
             Assert.Equal(200, Center(region).Area);
             HOperatorSet.AreaCenter(rects, out HTuple rectAreas, out _, out _);
             Assert.Equal(new[] { 21 * 26, 21 * 25 }, new[] { rectAreas[0].I, rectAreas[1].I });
+
+            //only the right rectangle passed in
+            RegionCalc.CalcKontaktstueckCenters(Row1[1], Col1[1], Row2[1], Col2[1], 100, out _, out region,
+                out rows, out cols, 0, Contacts());
+            Assert.Equal((1, 14.5, 49.5, 100.0), (cols.Length, rows[0].D, cols[0].D, Center(region).Area));
         }
 
         [Fact]
@@ -67,6 +72,11 @@ namespace IxdalinHalcon_XT1200.Utils.Tests
             //the larger outer parts (columns 0..14 and 45..59) do not touch the seed lines
             Assert.Equal((15.0, 15.0, 20.5, 39.0), (rows[0].D, rows[1].D, cols[0].D, cols[1].D));
             Assert.Equal(21 * 10 + 21 * 9, Center(region).Area);
+
+            //only the right rectangle passed in
+            RegionCalc.CalcKontaktstueckCenters2(Row1[1], Col1[1], Row2[1], Col2[1], 30, 5, 0, out _, out region,
+                out rows, out cols, 0, Ridges(false));
+            Assert.Equal((1, 15.0, 39.0, 21.0 * 9), (cols.Length, rows[0].D, cols[0].D, Center(region).Area));
         }
 
         [Fact]

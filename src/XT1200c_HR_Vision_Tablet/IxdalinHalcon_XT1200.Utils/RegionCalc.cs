@@ -46,7 +46,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             HOperatorSet.GenEmptyObj(out kont_stk_regs);
             HOperatorSet.GenEmptyObj(out region1);
 
-            for (int hv_i = 0; hv_i <= 1; hv_i++)
+            for (int hv_i = 0; hv_i <= 1 && hv_i < row1.Length; hv_i++)
             {
                 hv_kont_stk1_r1 = row1[hv_i];
                 hv_kont_stk1_c1 = column1[hv_i];
@@ -184,7 +184,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             HOperatorSet.GenEmptyObj(out kont_stk_regs);
             HOperatorSet.GenEmptyObj(out region1);
 
-            for (int hv_i = 0; hv_i <= 1; hv_i++)
+            for (int hv_i = 0; hv_i <= 1 && hv_i < row1.Length; hv_i++)
             {
                 hv_kont_stk1_r1 = row1[hv_i];
                 hv_kont_stk1_c1 = column1[hv_i];
