@@ -15,7 +15,7 @@ namespace Cytatec.Alg.AlgHalconLib.Utils
             HOperatorSet.Union1(seed, out HObject ho_Seed);
             HOperatorSet.AreaCenter(ho_Seed, out hv_SeedArea, out _, out _);
             HOperatorSet.AreaCenter(ho_Parts, out hv_Area, out _, out _);
-            HOperatorSet.GenEmptyObj(out HObject ho_Burnt);
+            HOperatorSet.GenEmptyRegion(out HObject ho_Burnt);
 
             for (int hv_i = 1; hv_i <= hv_Area.Length; hv_i++)
             {

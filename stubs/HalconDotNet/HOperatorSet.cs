@@ -14,6 +14,8 @@ namespace HalconDotNet
         //=========================regions==========================
         public static void GenEmptyObj(out HObject emptyObject) => emptyObject = new HObject(new Iconic[0]);
 
+        public static void GenEmptyRegion(out HObject emptyRegion) => emptyRegion = Region(new (int, int)[0]);
+
         public static void GenRectangle1(out HObject rectangle, HTuple row1, HTuple column1, HTuple row2, HTuple column2) =>
             rectangle = Region(from r in Span(Rnd(row1), Rnd(row2)) from c in Span(Rnd(column1), Rnd(column2)) select (r, c));
 
@@ -37,9 +39,9 @@ namespace HalconDotNet
 
         public static void Union1(HObject region, out HObject regionUnion) => regionUnion = Region(All(region));
 
-        //one region: all regions of both tuples united
+        //each region of region1 united with all regions of region2; no region1, no result
         public static void Union2(HObject region1, HObject region2, out HObject regionUnion) =>
-            regionUnion = Region(All(region1).Concat(All(region2)));
+            regionUnion = Each(region1, p => p.Concat(All(region2)));
 
         public static void Difference(HObject region, HObject sub, out HObject regionDifference)
         {

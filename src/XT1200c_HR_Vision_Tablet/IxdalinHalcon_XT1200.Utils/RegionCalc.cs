@@ -44,7 +44,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             }
 
             HOperatorSet.GenEmptyObj(out kont_stk_regs);
-            HOperatorSet.GenEmptyObj(out region1);
+            HOperatorSet.GenEmptyRegion(out region1);
 
             for (int hv_i = 0; hv_i <= 1 && hv_i < row1.Length; hv_i++)
             {
@@ -182,7 +182,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             }
 
             HOperatorSet.GenEmptyObj(out kont_stk_regs);
-            HOperatorSet.GenEmptyObj(out region1);
+            HOperatorSet.GenEmptyRegion(out region1);
 
             for (int hv_i = 0; hv_i <= 1 && hv_i < row1.Length; hv_i++)
             {
