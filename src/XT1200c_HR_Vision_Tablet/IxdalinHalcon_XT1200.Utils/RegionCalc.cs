@@ -325,22 +325,22 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             HTuple width, out HObject region_union, double lineShift)
         {
             //Base with alpha angle
-            HTuple hv_DRow_neg = new HTuple();
-            HTuple hv_Column_ = new HTuple();
-            HTuple hv_DRow1 = new HTuple();
+            HTuple hv_AlphaNeg = new HTuple();
+            HTuple hv_RowLeft = new HTuple();
+            HTuple hv_RowRight = new HTuple();
 
             HOperatorSet.GenEmptyObj(out HObject ho_Line);
             HOperatorSet.GenEmptyObj(out HObject ho_Line2);
             HOperatorSet.GenEmptyObj(out region_union);
 
-            hv_DRow_neg = -alpha.Clone();
-            hv_Column_ = r_centers[0].D - lineShift - ((hv_DRow_neg.TupleTan()).D * c_centers[0].D);
-            hv_DRow1 = r_centers[0].D - lineShift + ((hv_DRow_neg.TupleTan()).D * ((width.D - 1) - c_centers[0].D));
+            hv_AlphaNeg = -alpha.Clone();
+            hv_RowLeft = r_centers[0].D - lineShift - ((hv_AlphaNeg.TupleTan()).D * c_centers[0].D);
+            hv_RowRight = r_centers[0].D - lineShift + ((hv_AlphaNeg.TupleTan()).D * ((width.D - 1) - c_centers[0].D));
 
             ho_Line.Dispose();
-            HOperatorSet.GenRegionLine(out ho_Line, hv_Column_, 0, hv_DRow1, width - 1);
+            HOperatorSet.GenRegionLine(out ho_Line, hv_RowLeft, 0, hv_RowRight, width - 1);
             ho_Line2.Dispose();
-            HOperatorSet.GenRegionLine(out ho_Line2, 0, 0, hv_Column_, 0);
+            HOperatorSet.GenRegionLine(out ho_Line2, 0, 0, hv_RowLeft, 0);
             region_union.Dispose();
             HOperatorSet.Union2(ho_Line, ho_Line2, out region_union);
 
@@ -352,7 +352,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             HOperatorSet.Union2(ho_Line, ho_Line2, out region_union);
 
             ho_Line.Dispose();
-            HOperatorSet.GenRegionLine(out ho_Line, 0, width - 1, hv_DRow1, width - 1);
+            HOperatorSet.GenRegionLine(out ho_Line, 0, width - 1, hv_RowRight, width - 1);
             ho_Line2.Dispose();
             ho_Line2 = region_union.CopyObj(1, -1);
             region_union.Dispose();
