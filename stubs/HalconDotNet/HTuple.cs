@@ -35,7 +35,6 @@ namespace HalconDotNet
 
         public HTuple TupleLength() => (long)v.Count;
         public HTuple TupleSelect(int i) => this[i];
-        public HTuple Clone() => new HTuple(this);
         public HTuple TupleTan() => new HTuple(v.Select(x => (object)Math.Tan(Convert.ToDouble(x))));
         public HTuple TupleAnd(HTuple t) => I != 0 && t.I != 0 ? 1 : 0;
         public HTuple TupleGreater(HTuple t) => Compare(t) > 0 ? 1 : 0;

@@ -333,7 +333,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
             HOperatorSet.GenEmptyObj(out HObject ho_Line2);
             HOperatorSet.GenEmptyObj(out region_union);
 
-            hv_AlphaNeg = -alpha.Clone();
+            hv_AlphaNeg = -alpha;
             hv_RowLeft = r_centers[0].D - lineShift - ((hv_AlphaNeg.TupleTan()).D * c_centers[0].D);
             hv_RowRight = r_centers[0].D - lineShift + ((hv_AlphaNeg.TupleTan()).D * ((width.D - 1) - c_centers[0].D));
 
