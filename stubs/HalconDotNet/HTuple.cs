@@ -12,7 +12,6 @@ namespace HalconDotNet
         private readonly List<object> v;
 
         public HTuple() { v = new List<object>(); }
-        public HTuple(HTuple t) { v = new List<object>(t.v); }
         public HTuple(params double[] values) { v = values.Cast<object>().ToList(); }
         internal HTuple(IEnumerable<object> values) { v = values.ToList(); }
 

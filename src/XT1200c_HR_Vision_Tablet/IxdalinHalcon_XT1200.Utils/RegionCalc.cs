@@ -52,11 +52,10 @@ namespace Cytatec.Alg.Ixdalin.XT1200
                 hv_kont_stk1_c1 = column1[hv_i];
                 hv_kont_stk1_r2 = row2[hv_i];
                 hv_kont_stk1_c2 = column2[hv_i];
-                if ((int)((new HTuple(hv_kont_stk1_r1.TupleLength()))
-                        .TupleGreater(0)) != 0)
+                if ((int)hv_kont_stk1_r1.TupleLength().TupleGreater(0) != 0)
                 {
-                    if ((int)((new HTuple(hv_kont_stk1_r1.TupleLessEqual(hv_kont_stk1_r2)))
-                            .TupleAnd(new HTuple(hv_kont_stk1_c1.TupleLessEqual(hv_kont_stk1_c2)))) != 0)
+                    if ((int)hv_kont_stk1_r1.TupleLessEqual(hv_kont_stk1_r2)
+                            .TupleAnd(hv_kont_stk1_c1.TupleLessEqual(hv_kont_stk1_c2)) != 0)
                     {
                         //generate a rectangle, which ensures that the contacts are within it
                         ho_Rectangle.Dispose();
@@ -190,11 +189,10 @@ namespace Cytatec.Alg.Ixdalin.XT1200
                 hv_kont_stk1_c1 = column1[hv_i];
                 hv_kont_stk1_r2 = row2[hv_i];
                 hv_kont_stk1_c2 = column2[hv_i];
-                if ((int)((new HTuple(hv_kont_stk1_r1.TupleLength()))
-                        .TupleGreater(0)) != 0)
+                if ((int)hv_kont_stk1_r1.TupleLength().TupleGreater(0) != 0)
                 {
-                    if ((int)((new HTuple(hv_kont_stk1_r1.TupleLessEqual(hv_kont_stk1_r2)))
-                            .TupleAnd(new HTuple(hv_kont_stk1_c1.TupleLessEqual(hv_kont_stk1_c2)))) != 0)
+                    if ((int)hv_kont_stk1_r1.TupleLessEqual(hv_kont_stk1_r2)
+                            .TupleAnd(hv_kont_stk1_c1.TupleLessEqual(hv_kont_stk1_c2)) != 0)
                     {
                         //generate a rectangle, which ensures that the contacts are within it
                         ho_Rectangle.Dispose();
@@ -232,7 +230,7 @@ namespace Cytatec.Alg.Ixdalin.XT1200
                         if (region_open > 0)
                         {
                             ho_Region.Dispose();
-                            HOperatorSet.OpeningCircle(ho_ImageMean, out ho_Region, new HTuple(region_open));
+                            HOperatorSet.OpeningCircle(ho_ImageMean, out ho_Region, region_open);
                             ho_ImageMean.Dispose();
                             ho_ImageMean = ho_Region.CopyObj(1, -1);
                         }
